@@ -179,7 +179,7 @@ public partial class SO_OrbitCamera2 : MonoBehaviour
             target.transform.Translate (-MoveSpeed * MoveH, 0, -MoveSpeed * MoveV);
         
         
-        float moveDuration = 1.5f;
+        float moveDuration = movingTarget_Duration;
         
         if (movingTarget_IsMoving) {
             
@@ -193,10 +193,9 @@ public partial class SO_OrbitCamera2 : MonoBehaviour
                 
                 
                 target.transform.position = Vector3.Lerp (movingTarget_FromPoint, movingTarget_ToPoint, deltaTime / moveDuration);
-                // The glide always runs 1.5 seconds, so the duration passed to moveTargetTo is
-                // stored but never read here. Distance is offset by 3, so at deltaTime 0 it jumps
-                // to fromDistance + 3 and ends near toDistance + 3.
-                distance = 3 + (float)movingTarget_FromDistance + ((movingTarget_ToDistance - movingTarget_FromDistance) * (float)(deltaTime / moveDuration));
+                // The glide runs for the duration passed to moveTargetTo, taking the distance from
+                // its value at the start to the one asked for.
+                distance = (float)movingTarget_FromDistance + ((movingTarget_ToDistance - movingTarget_FromDistance) * (float)(deltaTime / moveDuration));
                 
             }
             
