@@ -8,6 +8,25 @@ public static class Program
     public static void Main ()
     {
         runOrbitCamera ();
+        runDemoModel ();
+    }
+
+    static void runDemoModel ()
+    {
+        DemoModel demo = new DemoModel ();
+        demo.print ();
+
+        demo.controller.Awake ();
+        GUILayout.pressed = "Run Animation";
+        demo.controller.OnGUI ();
+        GUILayout.pressed = null;
+        int frames = 0;
+        while (demo.controller.coroutineCount > 0) {
+            PlayerLoop.RunFrame (1 / 60f, demo.controller);
+            frames++;
+        }
+        Debug.Log ("Run Animation took " + frames + " frames");
+        demo.print ();
     }
 
     static void runOrbitCamera ()

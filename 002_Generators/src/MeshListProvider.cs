@@ -11,6 +11,33 @@ public class MeshListProvider : Generator3D, ICustomNode, IMeshListProvider
     // This is the Preferred Mesh List output.
     public AXParametricObject P_PreferredMeshList;
 
+    public override void init_parametricObject()
+    {
+        base.init_parametricObject();
+        parametricObject.addParameter(new AXParameter(AXParameter.DataType.Mesh, AXParameter.ParameterType.Output, "Output Mesh"));
+        parametricObject.addParameter(new AXParameter(AXParameter.DataType.Mesh, AXParameter.ParameterType.Input, "Add Mesh"));
+        P_PreferredMeshList = parametricObject;
+    }
+
+    public override void pollInputParmetersAndSetUpLocalReferences()
+    {
+        base.pollInputParmetersAndSetUpLocalReferences();
+        P_PreferredMeshList = parametricObject;
+    }
+
+    /// <summary>
+    /// The "Add Mesh" slot a link lands on becomes an entry named after its source, and a fresh
+    /// slot is added at the end.
+    /// </summary>
+    public override void connectionMadeWith(AXParameter to_p, AXParameter from_p)
+    {
+        if (to_p.Name == "Add Mesh")
+        {
+            to_p.Name = "> " + from_p.parametricObject.Name;
+            parametricObject.addParameter(new AXParameter(AXParameter.DataType.Mesh, AXParameter.ParameterType.Input, "Add Mesh"));
+        }
+    }
+
 
 	/// <summary>
 	/// Let's look for a parameter given a specific index
