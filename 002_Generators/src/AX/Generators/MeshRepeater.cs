@@ -437,9 +437,9 @@ namespace AX.Generators
                         // The seed depends on r * li, so every entry with li = 0 gets the same
                         // seed in every pass, and the choice repeats for a fixed seed.
                         rnd = new System.Random(randomSeed + (r * li));
-                        // The upper bound of Next is exclusive and the lower bound is 1, so index
-                        // 0 is never picked and a single-entry list always yields 1.
-                        ii = rnd.Next(1, source.Count);
+                        // The upper bound of Next is exclusive and the lower bound is 0, so every
+                        // entry can be picked.
+                        ii = rnd.Next(0, source.Count);
 
                     }
                     else
