@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using AX;
+using AXClipperLib;
 
 /// <summary>
 /// The host's part for the nodes: a model on a GameObject, its nodes created and wired as the AX
@@ -11,6 +12,7 @@ public class DemoModel
 	public AXModel model;
 	public MeshRepeaterDemoController controller;
 	public AXParametricObject box, noise, list, repeater, selector, switcher, toggler, consumer;
+	public AXParametricObject square, frame, shapes, row, grid;
 
 	public DemoModel()
 	{
@@ -44,8 +46,39 @@ public class DemoModel
 
 		consumer = model.createNode("MeshListConsumer", "Consumer");
 
+		square = shape("Square", "mov 0 0\ndrw size 0\ndrw size size\ndrw 0 size");
+		frame = shape("Frame", "mov 0 0\ndrw 3 0\ndrw 3 3\ndrw 0 3\nmov 1 1\ndrw 1 2\ndrw 2 2\ndrw 2 1");
+		shapes = model.createNode("ShapeList", "Shapes");
+		model.autobuild();
+		foreach (AXParametricObject source in new AXParametricObject[] { square, frame })
+		{
+			model.connect(shapes.getParameter("Add Shape"), source.getParameter("Output Spline"));
+			model.autobuild();
+		}
+
+		row = model.createNode("ShapeListRepeater", "Row");
+		model.connect(row.getParameter("Shape List"), shapes.getParameter("Output"));
+		row.getParameter("Max_Nodes").intval = 2;
+		row.getParameter("Step_Y").FloatVal = 4;
+
+		grid = model.createNode("ShapeListGridRepeater", "Grid");
+		model.connect(grid.getParameter("Shape List"), shapes.getParameter("Output"));
+		grid.getParameter("Step_X").FloatVal = 4;
+		grid.getParameter("Step_Y").FloatVal = 4;
+
 		controller = go.AddComponent<MeshRepeaterDemoController>();
 		model.autobuild();
+	}
+
+	/// <summary>
+	/// An ImprovedShape drawing the code, with a "size" parameter of 2 that the code may use.
+	/// </summary>
+	AXParametricObject shape(string name, string code)
+	{
+		AXParametricObject po = model.createNode("ImprovedShape", name);
+		po.code = code;
+		po.addParameter(AXParameter.DataType.Float, "size", 2);
+		return po;
 	}
 
 	public static AXParameter output(AXParametricObject po)
@@ -67,5 +100,12 @@ public class DemoModel
 		for (int i = 0; i < before.Length; i++)
 			moved = Mathf.Max(moved, (after[i] - before[i]).magnitude);
 		Debug.Log("Noise moved the box's vertices by up to " + moved.ToString("F3"));
+
+		foreach (AXParametricObject po in new AXParametricObject[] { square, frame, shapes, row, grid })
+		{
+			PolyTree tree = po.generator.P_Output.polyTree;
+			int outlines = tree == null ? 0 : Clipper.PolyTreeToPaths(tree).Count;
+			Debug.Log(po.Name + ": " + outlines + " outlines, bounds centre " + po.bounds.center + " size " + po.bounds.size);
+		}
 	}
 }

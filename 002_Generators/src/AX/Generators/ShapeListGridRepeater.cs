@@ -162,6 +162,11 @@ namespace AX.Generators
             StepRotZ = P_StepRotZ.FloatVal;
             StepScaleX = P_StepScaleX.FloatVal;
             StepScaleY = P_StepScaleY.FloatVal;
+            StepX_Expression = (P_StepXExpression == null) ? null : P_StepXExpression.StringVal;
+            StepY_Expression = (P_StepYExpression == null) ? null : P_StepYExpression.StringVal;
+            StepRotZ_Expression = (P_StepRotZExpression == null) ? null : P_StepRotZExpression.StringVal;
+            StepScaleX_Expression = (P_StepScaleXExpression == null) ? null : P_StepScaleXExpression.StringVal;
+            StepScaleY_Expression = (P_StepScaleYExpression == null) ? null : P_StepScaleYExpression.StringVal;
             CurrentStepX = (P_CurrentStepX == null) ? 0 : P_CurrentStepX.intval;
             CurrentStepY = (P_CurrentStepY == null) ? 0 : P_CurrentStepY.intval;
         }
@@ -275,8 +280,8 @@ namespace AX.Generators
             // One shape index per cell. For example, 5 columns by 5 rows gives 25 indexes.
             int[] shapeIndexes = getRepeatIndexList(cleanPaths, ColCount * RowCount);
             int IndexCount = shapeIndexes.Count();
-            // totalIndex counts placed copies across all rows. It drives the cumulative rotation
-            // and scale, so these keep growing from one row into the next.
+            // totalIndex counts cells across all rows, empty ones too. It drives the cumulative
+            // rotation and scale, so these keep growing from one row into the next.
             int totalIndex = 0;
             for (int a = 0; a < RowCount; a++)
             {
@@ -288,14 +293,14 @@ namespace AX.Generators
                 {
                     P_CurrentStepX.intval = i;
                     // The position uses the column and row separately, while rotation and scale
-                    // use the running copy count.
+                    // use the running cell count.
                     float currentX = getCurrentXPosition(i);
                     float currentY = getCurrentYPosition(a);
 
                     // The wrap keeps the lookup within the index array if totalIndex ever reaches
                     // its length.
                     int index = totalIndex < IndexCount ? totalIndex : totalIndex % IndexCount;
-                    if (cleanPaths[shapeIndexes[index]] == null) continue;
+                    if (cleanPaths[shapeIndexes[index]] == null) { totalIndex++; continue; }
 
 
                     // Step scale is added to 1, so a step of 0 leaves the size unchanged. For

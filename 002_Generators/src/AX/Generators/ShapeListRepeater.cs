@@ -165,6 +165,11 @@ namespace AX.Generators
             StepRotZ = P_StepRotZ.FloatVal;
             StepScaleX = P_StepScaleX.FloatVal;
             StepScaleY = P_StepScaleY.FloatVal;
+            StepX_Expression = (P_StepXExpression == null) ? null : P_StepXExpression.StringVal;
+            StepY_Expression = (P_StepYExpression == null) ? null : P_StepYExpression.StringVal;
+            StepRotZ_Expression = (P_StepRotZExpression == null) ? null : P_StepRotZExpression.StringVal;
+            StepScaleX_Expression = (P_StepScaleXExpression == null) ? null : P_StepScaleXExpression.StringVal;
+            StepScaleY_Expression = (P_StepScaleYExpression == null) ? null : P_StepScaleYExpression.StringVal;
             CurrentRepeatStep = (P_CurrentRepeatStep == null) ? 0 : P_CurrentRepeatStep.intval;
         }
 
