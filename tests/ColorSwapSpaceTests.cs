@@ -21,6 +21,6 @@ public class ColorSwapSpaceTests
 			Assert.NotNull(field.GetCustomAttribute<HideLabelAttribute>());
 			Assert.Equal(15, field.GetCustomAttribute<LabelWidthAttribute>().Width);
 		}
-		Assert.True(typeof(ColorSwapSpace).IsSerializable);
+		Assert.True(System.Attribute.IsDefined(typeof(ColorSwapSpace), typeof(System.SerializableAttribute)));
 	}
 }
