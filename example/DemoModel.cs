@@ -23,9 +23,7 @@ public class DemoModel
 		noise = model.createNode("AX_NoiseDeformer", "Noise");
 		model.connect(noise.getParameter("Input Mesh"), output(box));
 
-		list = model.createNode("MeshListProvider", "MeshList");
-		model.connect(list.getParameter("Add Mesh"), output(box));
-		model.connect(list.getParameter("Add Mesh"), output(noise));
+		list = meshList(model, box, noise);
 
 		repeater = model.createNode("MeshRepeater", "MeshRepeater_4");
 		model.connect(repeater.getParameter("Mesh List"), output(list));
@@ -46,15 +44,9 @@ public class DemoModel
 
 		consumer = model.createNode("MeshListConsumer", "Consumer");
 
-		square = shape("Square", "mov 0 0\ndrw size 0\ndrw size size\ndrw 0 size");
-		frame = shape("Frame", "mov 0 0\ndrw 3 0\ndrw 3 3\ndrw 0 3\nmov 1 1\ndrw 1 2\ndrw 2 2\ndrw 2 1");
-		shapes = model.createNode("ShapeList", "Shapes");
-		model.autobuild();
-		foreach (AXParametricObject source in new AXParametricObject[] { square, frame })
-		{
-			model.connect(shapes.getParameter("Add Shape"), source.getParameter("Output Spline"));
-			model.autobuild();
-		}
+		square = shape(model, "Square", 2, "mov 0 0\ndrw size 0\ndrw size size\ndrw 0 size");
+		frame = shape(model, "Frame", 2, "mov 0 0\ndrw 3 0\ndrw 3 3\ndrw 0 3\nmov 1 1\ndrw 1 2\ndrw 2 2\ndrw 2 1");
+		shapes = shapeList(model, square, frame);
 
 		row = model.createNode("ShapeListRepeater", "Row");
 		model.connect(row.getParameter("Shape List"), shapes.getParameter("Output"));
@@ -71,14 +63,57 @@ public class DemoModel
 	}
 
 	/// <summary>
-	/// An ImprovedShape drawing the code, with a "size" parameter of 2 that the code may use.
+	/// A MeshListProvider with an entry for each source's mesh output.
 	/// </summary>
-	AXParametricObject shape(string name, string code)
+	public static AXParametricObject meshList(AXModel model, params AXParametricObject[] sources)
+	{
+		AXParametricObject po = model.createNode("MeshListProvider", "MeshList");
+		foreach (AXParametricObject source in sources)
+			model.connect(po.getParameter("Add Mesh"), output(source));
+		return po;
+	}
+
+	/// <summary>
+	/// An ImprovedShape drawing the code, with a "size" parameter that the code may use.
+	/// </summary>
+	public static AXParametricObject shape(AXModel model, string name, float size, string code)
 	{
 		AXParametricObject po = model.createNode("ImprovedShape", name);
 		po.code = code;
-		po.addParameter(AXParameter.DataType.Float, "size", 2);
+		po.addParameter(AXParameter.DataType.Float, "size", size);
 		return po;
+	}
+
+	/// <summary>
+	/// A ShapeList with an entry for each source, rebuilt after each link as the host does, so the
+	/// list offers a fresh "Add Shape" slot for the next one.
+	/// </summary>
+	public static AXParametricObject shapeList(AXModel model, params AXParametricObject[] sources)
+	{
+		AXParametricObject po = model.createNode("ShapeList", "Shapes");
+		model.autobuild();
+		foreach (AXParametricObject source in sources)
+		{
+			model.connect(po.getParameter("Add Shape"), source.getParameter("Output Spline"));
+			model.autobuild();
+		}
+		return po;
+	}
+
+	/// <summary>
+	/// Wakes the controller, presses "Run Animation" in an OnGUI call and runs frames until the
+	/// animation ends or maxFrames have run; returns the frames run.
+	/// </summary>
+	public int runAnimation(int maxFrames)
+	{
+		controller.Awake();
+		GUILayout.pressed = "Run Animation";
+		controller.OnGUI();
+		GUILayout.pressed = null;
+		int frames = 0;
+		for (; frames < maxFrames && controller.coroutineCount > 0; frames++)
+			PlayerLoop.RunFrame(1 / 60f, controller);
+		return frames;
 	}
 
 	public static AXParameter output(AXParametricObject po)

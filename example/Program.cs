@@ -16,16 +16,7 @@ public static class Program
         DemoModel demo = new DemoModel ();
         demo.print ();
 
-        demo.controller.Awake ();
-        GUILayout.pressed = "Run Animation";
-        demo.controller.OnGUI ();
-        GUILayout.pressed = null;
-        int frames = 0;
-        while (demo.controller.coroutineCount > 0) {
-            PlayerLoop.RunFrame (1 / 60f, demo.controller);
-            frames++;
-        }
-        Debug.Log ("Run Animation took " + frames + " frames");
+        Debug.Log ("Run Animation took " + demo.runAnimation (1000) + " frames");
         demo.print ();
     }
 

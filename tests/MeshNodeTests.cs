@@ -23,10 +23,7 @@ public class MeshNodeTests
 
 	AXParametricObject meshList(params AXParametricObject[] sources)
 	{
-		AXParametricObject list = model.createNode("MeshListProvider", "MeshList");
-		foreach (AXParametricObject source in sources)
-			model.connect(list.getParameter("Add Mesh"), output(source));
-		return list;
+		return DemoModel.meshList(model, sources);
 	}
 
 	[Fact]
@@ -346,12 +343,7 @@ public class MeshNodeTests
 	public void DemoControllerAnimatesMeshRepeater4AndRebuildsIt()
 	{
 		DemoModel demo = new DemoModel();
-		demo.controller.Awake();
-		GUILayout.pressed = "Run Animation";
-		demo.controller.OnGUI();
-		GUILayout.pressed = null;
-		for (int frame = 0; frame < 200 && demo.controller.coroutineCount > 0; frame++)
-			PlayerLoop.RunFrame(1 / 60f, demo.controller);
+		demo.runAnimation(200);
 
 		Assert.Equal(0, demo.controller.coroutineCount);
 		Assert.Equal(0, demo.repeater.getParameter("Step X").FloatVal, 4);

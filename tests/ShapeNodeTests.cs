@@ -12,22 +12,12 @@ public class ShapeNodeTests
 
 	AXParametricObject shape(string name, float size, string code = squareCode)
 	{
-		AXParametricObject po = model.createNode("ImprovedShape", name);
-		po.code = code;
-		po.addParameter(AXParameter.DataType.Float, "size", size);
-		return po;
+		return DemoModel.shape(model, name, size, code);
 	}
 
 	AXParametricObject shapeList(params AXParametricObject[] sources)
 	{
-		AXParametricObject list = model.createNode("ShapeList", "Shapes");
-		model.autobuild();
-		foreach (AXParametricObject source in sources)
-		{
-			model.connect(list.getParameter("Add Shape"), source.getParameter("Output Spline"));
-			model.autobuild();
-		}
-		return list;
+		return DemoModel.shapeList(model, sources);
 	}
 
 	AXParametricObject repeater(string type, AXParametricObject list, float stepX)
