@@ -234,19 +234,24 @@ public class MeshNodeTests
 		past.getParameter("SelectedMesh").intval = 5;
 		AXParametricObject bySeed = node("MeshSelector", list);
 		bySeed.getParameter("Random Selection").boolval = true;
+		AXParametricObject single = node("MeshSelector", meshList(box("C", 3)));
+		single.getParameter("Random Selection").boolval = true;
 		model.autobuild();
 
 		Assert.Equal(new[] { 2f }, meshes(byIndex).ConvertAll(size));
 		Assert.NotSame(meshes(model.parametricObjects[1])[0], meshes(byIndex)[0]);
 		Assert.Empty(meshes(past));
 
-		// The seed picks the same entry every time, and different seeds reach both entries.
+		// The seed picks the same entry every time, different seeds reach both entries, and
+		// a one-entry list gives its entry for every seed.
 		HashSet<float> picked = new HashSet<float>();
 		for (int seed = 0; seed < 10; seed++)
 		{
 			bySeed.getParameter("SelectedMesh").intval = seed;
-			output(bySeed).meshes = new List<AXMesh>();
+			single.getParameter("SelectedMesh").intval = seed;
+			output(bySeed).meshes = output(single).meshes = new List<AXMesh>();
 			model.autobuild();
+			Assert.Equal(new[] { 3f }, meshes(single).ConvertAll(size));
 			List<float> first = meshes(bySeed).ConvertAll(size);
 			model.autobuild();
 			Assert.Equal(first, meshes(bySeed).ConvertAll(size));

@@ -172,9 +172,8 @@ namespace AX.Generators
 
             IMeshListProvider mlp = MeshListPO.generator as IMeshListProvider;
 
-            // The list length comes from the provider's input parameters, while the entry itself
-            // comes from the provider interface.
-            List<AXParameter> source = MeshListPO.getAllInputMeshParameters();
+            // The list length and the entry itself both come from the provider interface.
+            List<AXParameter> source = mlp.mlpGetAllMeshInputs();
 
             if (source.Count < 1)
                 return null;
