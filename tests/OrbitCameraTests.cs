@@ -82,6 +82,11 @@ public class OrbitCameraTests
         scene.run (3);
         Assert.Equal (7, scene.camera.distance, 3);
         assertOrbits ();
+
+        // Scrolling on past the target stops a unit away.
+        Input.axes["Mouse ScrollWheel"] = 1;
+        scene.run (3);
+        Assert.Equal (1, scene.camera.distance, 3);
     }
 
     [Fact]

@@ -92,7 +92,7 @@ public partial class SO_OrbitCamera2 : MonoBehaviour
 
 
                                 // The minimum of 5 applies only to pinch zoom. The scroll wheel
-                                // and keys use other limits or none.
+                                // and keys stop at 1.
                                 if (distance < 5.0f)
                                     distance = 5.0f;
 
@@ -123,6 +123,8 @@ public partial class SO_OrbitCamera2 : MonoBehaviour
         // The scroll wheel zooms every frame, with or without a drag.
         float Y = Input.GetAxis ("Mouse ScrollWheel");
         distance -= 5 * Y;
+        if (distance < 1)
+            distance = 1;
         
         //Move is moving the "target" object. It's not moving the camera itself. That's rotation (above)
         float MoveSpeed = 60.0f;
