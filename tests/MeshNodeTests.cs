@@ -99,6 +99,12 @@ public class MeshNodeTests
 		}
 		// The source keeps its own placement.
 		assertNear(Vector3.zero, position(meshes(model.parametricObjects[0])[0]));
+
+		// Rewired to a node that is no mesh list, the repeater no longer places the old list.
+		model.connect(rep.getParameter("Mesh List"), output(model.parametricObjects[0]));
+		output(rep).meshes = new List<AXMesh>();
+		model.autobuild();
+		Assert.Empty(meshes(rep));
 	}
 
 	[Fact]
@@ -258,6 +264,12 @@ public class MeshNodeTests
 			picked.UnionWith(first);
 		}
 		Assert.Equal(new HashSet<float> { 1, 2 }, picked);
+
+		// Rewired to a node that is no mesh list, the selector passes nothing.
+		model.connect(byIndex.getParameter("Mesh List"), output(model.parametricObjects[0]));
+		output(byIndex).meshes = new List<AXMesh>();
+		model.autobuild();
+		Assert.Empty(meshes(byIndex));
 	}
 
 	[Fact]

@@ -104,6 +104,12 @@ public class ShapeNodeTests
 		row.getParameter("Repeat").boolval = false;
 		model.autobuild();
 		assertBounds(row, 0, 0, 1, 1);
+
+		// Rewired to a shape that is no list, the repeater no longer places the old list.
+		model.connect(row.getParameter("Shape List"), shape("B", 1).getParameter("Output Spline"));
+		row.generator.P_Output.polyTree = null;
+		model.autobuild();
+		Assert.Null(row.generator.P_Output.polyTree);
 	}
 
 	[Fact]
@@ -157,6 +163,11 @@ public class ShapeNodeTests
 
 		Assert.Equal(6, outlines(grid).Count);
 		assertBounds(grid, 0, 0, 5, 4);
+
+		// A row expression replaces the linear step: rows at y = 0 and 5.
+		grid.getParameter("Step_Y Expression").StringVal = "CurrentStepY * 5";
+		model.autobuild();
+		assertBounds(grid, 0, 0, 5, 6);
 	}
 
 	[Fact]

@@ -223,6 +223,10 @@ namespace AX.Generators
                     // in, so generate reads the list from that object.
                     MeshListPO = mlp.getPreferredMeshListOutput();
                 }
+                else
+                {
+                    MeshListPO = null;
+                }
             }
 			else
 			{
@@ -434,9 +438,9 @@ namespace AX.Generators
                     System.Random rnd;
                     if (randomizeSelection)
                     {
-                        // The seed depends on r * li, so every entry with li = 0 gets the same
-                        // seed in every pass, and the choice repeats for a fixed seed.
-                        rnd = new System.Random(randomSeed + (r * li));
+                        // Each pass and entry gets its own seed, so the choices vary from slot
+                        // to slot and repeat only for the same Random Seed.
+                        rnd = new System.Random(randomSeed + ((r - 1) * source.Count) + li);
                         // The upper bound of Next is exclusive and the lower bound is 0, so every
                         // entry can be picked.
                         ii = rnd.Next(0, source.Count);

@@ -114,6 +114,10 @@ namespace AX.Generators
 
                     MeshListPO = mlp.getPreferredMeshListOutput();
                 }
+                else
+                {
+                    MeshListPO = null;
+                }
             }
 			else
 			{
@@ -184,7 +188,7 @@ namespace AX.Generators
 				// SelectedMesh serves as the seed when randomizing, so the same value always gives
 				// the same entry.
 				System.Random rnd = new System.Random(P_SelectedMesh.intval);
-				// Unlike the repeater, this range starts at 0, so every entry can be picked.
+				// As in the repeater, this range starts at 0, so every entry can be picked.
 				selI = rnd.Next (0, source.Count);
 			} 
 			else 
@@ -246,7 +250,7 @@ namespace AX.Generators
 
 
 		/// <summary>
-		/// Refreshes MeshListPO from the Mesh List input, and clears it when nothing is connected.
+		/// Refreshes MeshListPO from the Mesh List input, and clears it when no mesh list is connected.
 		/// </summary>
 		public void updateMeshListReference()
 		{
@@ -260,8 +264,8 @@ namespace AX.Generators
                         IMeshListProvider mlp = P_MeshList.DependsOn.parametricObject.generator as IMeshListProvider;
 
                         MeshListPO = mlp.getPreferredMeshListOutput();
+                        return;
                     }
-                    return;
                 }
             }
             else
@@ -277,8 +281,8 @@ namespace AX.Generators
                         IMeshListProvider mlp = P_MeshList.DependsOn.parametricObject.generator as IMeshListProvider;
 
                         MeshListPO = mlp.getPreferredMeshListOutput();
+                        return;
                     }
-                    return;
                 }
 
             }

@@ -31,6 +31,10 @@ namespace AX.Generators
 
 					ShapeListPO = slp.getPreferredShapeListOutput();
 				}
+				else
+				{
+					ShapeListPO = null;
+				}
 			}
 			else
 			{
