@@ -22,19 +22,10 @@ namespace AX.Generators
 
 			P_ShapeList = parametricObject.getParameter("Shape List");
 
-			// store shapelistpo if any
-			if (P_ShapeList != null && P_ShapeList.DependsOn != null)
+			// store shapelistpo if a shape list is connected
+			if (P_ShapeList != null && P_ShapeList.DependsOn != null && P_ShapeList.DependsOn.parametricObject.generator is IShapeListProvider slp)
 			{
-				if (P_ShapeList.DependsOn.parametricObject.generator is IShapeListProvider)
-				{
-					IShapeListProvider slp = P_ShapeList.DependsOn.parametricObject.generator as IShapeListProvider;
-
-					ShapeListPO = slp.getPreferredShapeListOutput();
-				}
-				else
-				{
-					ShapeListPO = null;
-				}
+				ShapeListPO = slp.getPreferredShapeListOutput();
 			}
 			else
 			{
