@@ -80,6 +80,18 @@ public class MeshNodeTests
 		return po;
 	}
 
+	/// <summary>
+	/// Rewired to the first box, a node that is no mesh list, the node no longer builds from the
+	/// old list.
+	/// </summary>
+	void assertBuildsNothingRewiredToABox(AXParametricObject po)
+	{
+		model.connect(po.getParameter("Mesh List"), output(model.parametricObjects[0]));
+		output(po).meshes = new List<AXMesh>();
+		model.autobuild();
+		Assert.Empty(meshes(po));
+	}
+
 	[Fact]
 	public void MeshRepeaterStepsEveryEntryThroughTheRepeatsUpToMaxNodes()
 	{
@@ -100,11 +112,7 @@ public class MeshNodeTests
 		// The source keeps its own placement.
 		assertNear(Vector3.zero, position(meshes(model.parametricObjects[0])[0]));
 
-		// Rewired to a node that is no mesh list, the repeater no longer places the old list.
-		model.connect(rep.getParameter("Mesh List"), output(model.parametricObjects[0]));
-		output(rep).meshes = new List<AXMesh>();
-		model.autobuild();
-		Assert.Empty(meshes(rep));
+		assertBuildsNothingRewiredToABox(rep);
 	}
 
 	[Fact]
@@ -265,11 +273,7 @@ public class MeshNodeTests
 		}
 		Assert.Equal(new HashSet<float> { 1, 2 }, picked);
 
-		// Rewired to a node that is no mesh list, the selector passes nothing.
-		model.connect(byIndex.getParameter("Mesh List"), output(model.parametricObjects[0]));
-		output(byIndex).meshes = new List<AXMesh>();
-		model.autobuild();
-		Assert.Empty(meshes(byIndex));
+		assertBuildsNothingRewiredToABox(byIndex);
 	}
 
 	[Fact]
