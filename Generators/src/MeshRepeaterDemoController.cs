@@ -15,7 +15,6 @@ public class MeshRepeaterDemoController : MonoBehaviour {
 	[HideInInspector]
 	AXModel myModel;
 
-	bool _runAnimation = false;
 	AXParameter stepY;
 	AXParameter stepX;
 	AXParameter stepAngle;

@@ -121,8 +121,8 @@ public partial class SO_OrbitCamera2 : MonoBehaviour
         }
         
         // The scroll wheel zooms every frame, with or without a drag.
-        float Y = Input.GetAxis ("Mouse ScrollWheel");
-        distance -= 5 * Y;
+        float scrollWheel = Input.GetAxis ("Mouse ScrollWheel");
+        distance -= 5 * scrollWheel;
         if (distance < 1)
             distance = 1;
         
@@ -197,7 +197,7 @@ public partial class SO_OrbitCamera2 : MonoBehaviour
                 target.transform.position = Vector3.Lerp (movingTarget_FromPoint, movingTarget_ToPoint, deltaTime / moveDuration);
                 // The glide runs for the duration passed to moveTargetTo, taking the distance from
                 // its value at the start to the one asked for.
-                distance = (float)movingTarget_FromDistance + ((movingTarget_ToDistance - movingTarget_FromDistance) * (float)(deltaTime / moveDuration));
+                distance = movingTarget_FromDistance + ((movingTarget_ToDistance - movingTarget_FromDistance) * (deltaTime / moveDuration));
                 
             }
             

@@ -136,11 +136,11 @@ namespace AX.Generators
 						// so it is shared with the input.
 						if (amount == 0)
 						{
-							newAXMesh = (P_Input.DependsOn.meshes[o]);
+							newAXMesh = P_Input.DependsOn.meshes[o];
 						}
 						else
 						{
-							newAXMesh = (P_Input.DependsOn.meshes[o]).Clone();
+							newAXMesh = P_Input.DependsOn.meshes[o].Clone();
 							Mesh mesh = newAXMesh.mesh;
 							// Mesh.vertices returns a copy; the edited array must be assigned back
 							// below for the change to take effect.

@@ -176,7 +176,6 @@ namespace AX.Generators
 			P_IgnoreEmpty = parametricObject.getParameter ("Ignore Empty Entries");
 
 			P_JitterTool = parametricObject.getParameter ("Jitter Translation");
-            P_JitterTool = parametricObject.getParameter("Jitter Translation");
 
 			P_RadialRotateMesh = parametricObject.getParameter ("Radial Rot Mesh");
 
@@ -320,7 +319,7 @@ namespace AX.Generators
 		{
 			if (jitterRotationTool != null)
 			{
-				float x_  = jitterRotationTool.x;;
+				float x_  = jitterRotationTool.x;
 				float y_ = jitterRotationTool.y;
 				float z_ = jitterRotationTool.z;
 				x_ += .1f;

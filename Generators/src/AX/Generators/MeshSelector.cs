@@ -211,8 +211,6 @@ namespace AX.Generators
             if (param == null)
                 return null;
 
-            AXParametricObject _po = param.parametricObject;
-
             // meshes are nested in a list, so we go through all of them rather than checking for a single mesh
             if(param.meshes != null)
             {

@@ -77,8 +77,6 @@ namespace AX.Generators
 				
 				AXParameter param = P_mesh1.DependsOn;
 				
-				AXParametricObject _po = param.parametricObject;
-
                 if (param.meshes != null)
                 {
                     for (int i = 0; i < param.meshes.Count; i++)
@@ -109,8 +107,6 @@ namespace AX.Generators
                 preGenerate();
 
 				AXParameter param = P_mesh2.DependsOn;
-
-				AXParametricObject _po = param.parametricObject;
 
                 if (param.meshes != null)
                 {

@@ -62,14 +62,13 @@ namespace AX.Generators
                 List<AXMesh> axMeshes = new List<AXMesh>();
                 preGenerate();
                 AXParameter axParameter = P_mesh1.DependsOn;
-                AXParametricObject dNAAxMeshGenerator = axParameter.parametricObject;
                 if (axParameter.meshes != null)
                 {
                     for (int i = 0; i < axParameter.meshes.Count; i++)
                     {
                         // Each mesh is cloned so later changes to this node's output leave the
                         // upstream node's meshes untouched.
-                        AXMesh newAXMesh = (axParameter.meshes[i]).Clone();
+                        AXMesh newAXMesh = axParameter.meshes[i].Clone();
                         axMeshes.Add(newAXMesh);
                     }
                     parametricObject.finishMultiAXMeshAndOutput(axMeshes, isReplica);

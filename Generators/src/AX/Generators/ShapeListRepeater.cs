@@ -235,13 +235,13 @@ namespace AX.Generators
                         IntRect rect = Clipper.GetBounds(shapePaths);
                         Vector3 cSize = new Vector3(rect.right - rect.left, rect.bottom - rect.top, 0);
                         Vector3 ctr = new Vector3(rect.left + cSize.x / 2, rect.top + cSize.y / 2, 0);
-                        ctr /= (float)Utilities.IntPointPrecision;
+                        ctr /= Utilities.IntPointPrecision;
                         Vector3 shift = Vector3.zero - ctr;
 
                         // Centering matters because TRS scales and rotates about the origin. An
                         // uncentred shape would swing around that point instead of turning in
                         // place.
-                        Matrix4x4 transform = Matrix4x4.TRS(shift, Quaternion.Euler(0, 0, 0), Vector3.one);
+                        Matrix4x4 transform = Matrix4x4.TRS(shift, Quaternion.identity, Vector3.one);
                         shapePaths = Generator2D.transformPaths(shapePaths, transform);
                     }
                     cleanPaths.Add(shapePaths);
@@ -255,10 +255,10 @@ namespace AX.Generators
                         IntRect rect = Clipper.GetBounds(shapePaths);
                         Vector3 cSize = new Vector3(rect.right - rect.left, rect.bottom - rect.top, 0);
                         Vector3 ctr = new Vector3(rect.left + cSize.x / 2, rect.top + cSize.y / 2, 0);
-                        ctr /= (float)Utilities.IntPointPrecision;
+                        ctr /= Utilities.IntPointPrecision;
                         Vector3 shift = Vector3.zero - ctr;
 
-                        Matrix4x4 transform = Matrix4x4.TRS(shift, Quaternion.Euler(0, 0, 0), Vector3.one);
+                        Matrix4x4 transform = Matrix4x4.TRS(shift, Quaternion.identity, Vector3.one);
                         shapePaths = Generator2D.transformPaths(shapePaths, transform);
                     }
                     cleanPaths.Add(shapePaths);
